@@ -1,0 +1,178 @@
+using System;
+using System.Linq;
+using System.IO;
+using System.Collections.Generic;
+
+using UnityEditor;
+
+using UMod.Shared;
+
+namespace UMod.BuildEngine.ScriptCompiler.Project
+{
+    /// <summary>
+    /// Finds .csproj files in a directory, either the generated game project or a project chosen by
+    /// keywords.
+    /// </summary>
+    public static class ProjectLocator
+    {
+        const string firstpassName = "firstpass";
+        const string hintName = "csharp";
+
+        //At runtime, UMod looks for the dynamically generated Game project file. We generate it at build time, so we're just looking for it.
+        public static ProjectFile FindRuntimeProjectFile(string directory)
+        {
+            var files = FindRuntimeProjectFiles(directory);
+
+            // Despite the list's name, it holds the files that do not contain "firstpass"
+            // (case-insensitive).
+            var firstpasses = new List<string>();
+            foreach (var file in files)
+            {
+                var filename = Path.GetFileName(file);
+                if (filename.IndexOf(firstpassName, StringComparison.OrdinalIgnoreCase) >= 0)
+                {
+                    continue;
+                }
+                firstpasses.Add(file);
+            }
+
+            if (firstpasses.Count == 0)
+                return null;
+
+            // Falls back to the first candidate. A file whose name contains the product name wins;
+            // that test is case-sensitive, unlike the firstpass filter.
+            var selected = firstpasses[0];
+
+            foreach (var file in firstpasses)
+            {
+                var filename = Path.GetFileName(file);
+                if (filename.IndexOf(PlayerSettings.productName) >= 0)
+                {
+                    selected = file;
+                    break;
+                }
+            }
+
+            return new ProjectFile(selected);
+        }
+
+        public static ProjectFile FindRuntimeFirstpassProjectFile(string directory)
+        {
+            return null;
+        }
+
+        static readonly string[] exclude = {"editor"};
+        /// <summary>
+        /// Top-level .csproj files whose names do not contain "editor" (case-insensitive). A
+        /// missing directory gives an empty array.
+        /// </summary>
+        public static string[] FindRuntimeProjectFiles(string directory)
+        {
+            var matches = new List<string>();
+            var info = new DirectoryInfo(directory);
+            if (!info.Exists)
+                return new string[0];
+
+            foreach (var file in info.GetFiles(string.Format("*{0}", CompilerFiles.projectFile), SearchOption.TopDirectoryOnly))
+            {
+                // The flag is true when the file should be skipped.
+                bool isValid = false;
+                foreach (var e in exclude)
+                {
+                    if (file.Name.IndexOf(e, StringComparison.OrdinalIgnoreCase) >= 0)
+                    {
+                        isValid = true;
+                        break;
+                    }
+                }
+
+                if (isValid)
+                {
+                    continue;
+                }
+
+                matches.Add(file.FullName);
+            }
+
+            return matches.ToArray();
+        }
+
+        public static ProjectFile FindProject(string directory, string[] keyWords, string[] exclusions)
+        {
+            if (!Directory.Exists(directory))
+                return null;
+
+            var potentialProjects = FindProjects(directory, keyWords);
+            potentialProjects = FindNonExclusions(potentialProjects, exclusions);
+
+            var selected = SelectProject(potentialProjects);
+            if (selected == "")
+                return null;
+
+            return new ProjectFile(selected);
+        }
+
+        static IEnumerable<string> FindProjects(string directory, string[] keyWords)
+        {
+            foreach (var file in Directory.GetFiles(directory, string.Format("*{0}", CompilerFiles.projectFile), SearchOption.TopDirectoryOnly))
+            {
+                var filename = Path.GetFileNameWithoutExtension(file);
+                foreach (var keyWord in keyWords)
+                {
+                    // A file that matches several keywords is yielded once per match, which
+                    // inflates the count that SelectProject reports.
+                    if (filename.Contains(keyWord))
+                        yield return file;
+                }
+            }
+        }
+
+        static IEnumerable<string> FindNonExclusions(IEnumerable<string> files, string[] exclusions)
+        {
+            foreach (var file in files)
+            {
+                var name = Path.GetFileNameWithoutExtension(file);
+                bool skip = false;
+                foreach (var e in exclusions)
+                {
+                    if (name.Contains(e))
+                    {
+                        skip = true;
+                        break;
+                    }
+                }
+
+                if (skip)
+                    continue;
+
+                yield return file;
+            }
+        }
+
+        /// <summary>
+        /// Empty string means no match. With several matches the first is taken, in the file
+        /// system's listing order, and a warning is logged.
+        /// </summary>
+        static string SelectProject(IEnumerable<string> potentialProjects)
+        {
+            // The lazy query is enumerated again by Count and each ElementAt, which repeats the
+            // directory scan each time.
+            int count = potentialProjects.Count();
+            if (count == 0)
+			{
+				return "";
+            }
+            else if (count == 1)
+			{
+				return potentialProjects.ElementAt(0);
+			}
+            else
+			{
+                Log.Warning(typeof(ProjectLocator), string.Format
+                ("found {0} potential matches when locating project file, selecting project {1}. Try narrowing the search with keywords and exclusions for a better match",
+						                                     count, potentialProjects.ElementAt(0)));
+                return potentialProjects.ElementAt(0);
+            }
+        }
+    }
+}
