@@ -5,6 +5,6 @@ namespace UMod.BuildEngine
     /// </summary>
     public enum BuildOptimizeMode
     {
-        BuildTime, FileSize
+        BuildTime, FileSize, Debug
     }
 }

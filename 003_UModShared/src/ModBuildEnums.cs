@@ -91,6 +91,10 @@ namespace UMod.Shared
         /// </summary>
         Warnings = 3,
         /// <summary>
+        /// The default level: warnings, errors and exceptions
+        /// </summary>
+        Normal = Warnings,
+        /// <summary>
         /// Messages
         /// </summary>
         Messages,

@@ -5,6 +5,15 @@ namespace UMod.Shared
 	/// </summary>
 	internal static class ModFiles
 	{
+		/// <summary>
+		/// Mod file format versions, oldest first
+		/// </summary>
+		public enum Version
+		{
+			kInitialRelease = 1,
+			kDebugging = 2
+		}
+
 		public static readonly char[] umodFileIdentifier = new char[]{'U', 'M', 'O', 'D'};
 
 		/// <summary>

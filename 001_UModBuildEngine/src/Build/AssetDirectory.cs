@@ -47,14 +47,14 @@ namespace UMod.BuildEngine.Build
             directory.Refresh();
             foreach (var info in files)
             {
-                FileSystemUtil.SafeDeleteFile(info, forceDelete: true);
+                FileSystemUtil.SafeDeleteFile(info, deleteReadOnlyFile: true);
             }
 
             // Destroy the folder
-            FileSystemUtil.SafeDeleteFolder(directory, forceDelete: true, recursive: true);
+            FileSystemUtil.SafeDeleteFolder(directory, reccursive: true, deleteReadOnlyFiles: true);
 
             // Meta clean up
-            FileSystemUtil.SafeDeleteFile(new FileInfo(directory + ".meta"), forceDelete: true);
+            FileSystemUtil.SafeDeleteFile(new FileInfo(directory + ".meta"), deleteReadOnlyFile: true);
         }
     }
 }

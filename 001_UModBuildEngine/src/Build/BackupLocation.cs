@@ -43,7 +43,7 @@ namespace UMod.BuildEngine.Build
             if (!IsCreated)
                 return;
 
-            FileSystemUtil.SafeDeleteFolder(location, forceDelete: true, recursive: true);
+            FileSystemUtil.SafeDeleteFolder(location, reccursive: true, deleteReadOnlyFiles: true);
             buildLog.Message("Cleaned up backup directory: {0}", location.FullName);
 
             // Clearing the location makes a second Cleanup call do nothing.

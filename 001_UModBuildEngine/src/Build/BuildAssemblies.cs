@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Reflection.Emit;
 using System.Security;
 using UMod.Shared.Assemblies;
-using UMod.Shared.Security;
 
 namespace UMod.BuildEngine.Build
 {

@@ -59,7 +59,7 @@ namespace UMod.BuildEngine.References
         /// </summary>
         public void DestroyAssembly()
         {
-            FileSystemUtil.SafeDeleteFile(new FileInfo(assemblyPath), forceDelete: true);
+            FileSystemUtil.SafeDeleteFile(new FileInfo(assemblyPath), deleteReadOnlyFile: true);
             AssetDatabase.Refresh();
         }
 

@@ -4,7 +4,6 @@ using UnityEditor;
 using UnityEngine;
 using UMod.Shared.Assemblies;
 using UMod.Shared.Editor;
-using UMod.Shared.Security;
 
 namespace UMod.BuildEngine.References
 {
@@ -41,7 +40,7 @@ namespace UMod.BuildEngine.References
         {
             DirectoryInfo dInfo = new DirectoryInfo(CacheLocation);
             // Removes the whole cache folder, including files this instance never added.
-            FileSystemUtil.SafeDeleteFolder(dInfo, forceDelete: true, recursive: true);
+            FileSystemUtil.SafeDeleteFolder(dInfo, reccursive: true, deleteReadOnlyFiles: true);
             AssetDatabase.Refresh();
         }
 

@@ -1,4 +1,3 @@
-using UMod.BuildEngine.Build.Attributes;
 using System.IO;
 
 namespace UMod.BuildEngine.Build.Processor {

@@ -1,4 +1,3 @@
-using UMod.BuildEngine.Build.Attributes;
 using UMod.Shared;
 
 namespace UMod.BuildEngine.Build.Processor {

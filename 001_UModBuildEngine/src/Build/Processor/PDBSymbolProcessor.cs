@@ -1,4 +1,3 @@
-using UMod.BuildEngine.Build.Attributes;
 
 namespace UMod.BuildEngine.Build.Processor {
 

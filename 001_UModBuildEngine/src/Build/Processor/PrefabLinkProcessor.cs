@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEditor;
-using UMod.BuildEngine.Build.Attributes;
 using UMod.BuildEngine.Build.Linker;
 
 namespace UMod.BuildEngine.Build.Processor {

@@ -6,7 +6,6 @@ using UnityEditor.SceneManagement;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UMod.Shared;
-using UMod.Shared.Extensions;
 using UMod.Shared.Assemblies;
 using UMod.Shared.Editor;
 
@@ -85,7 +84,8 @@ namespace UMod.BuildEngine.Build.Sequence
 
                     // A failed copy is logged and restoring continues, so one missing backup does
                     // not stop the others.
-                    if (! FileSystemUtil.SafeCopyFile(info, asset.FullPath, forceCopy: true, createPath: true))
+                    Directory.CreateDirectory(Path.GetDirectoryName(asset.FullPath));
+                    if (! FileSystemUtil.SafeCopyFile(info, asset.FullPath, overwrite: true))
                     {
                         anyErrorsWhileRestoring = true;
                         Context.Report.Warning("Failed to restore asset from backup location: {0}", backupPath);
@@ -95,7 +95,7 @@ namespace UMod.BuildEngine.Build.Sequence
                 else if(asset.IsCreated)
                 {
                     // Asset is just in the way, remove it. It wasn't there originally
-                    FileSystemUtil.SafeDeleteFile(new FileInfo(asset.FullPath), forceDelete: true);
+                    FileSystemUtil.SafeDeleteFile(new FileInfo(asset.FullPath), deleteReadOnlyFile: true);
                 }
             }
 

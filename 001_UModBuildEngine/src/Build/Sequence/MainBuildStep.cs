@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using UnityEditor;
 using UnityEngine;
-using UMod.BuildEngine.Util;
-using UMod.BuildEngine.Build.Attributes;
 using UMod.Shared;
 using UMod.Shared.Editor;
 using UMod.Shared.Assemblies;

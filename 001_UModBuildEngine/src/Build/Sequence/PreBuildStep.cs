@@ -2,8 +2,6 @@ using UnityEditor;
 using UnityEditor.SceneManagement;
 using UnityEngine.SceneManagement;
 using UnityEngine;
-using UMod.BuildEngine.Build.Attributes;
-using UMod.BuildEngine.Util;
 using UMod.Shared;
 using System.IO;
 using UMod.Shared.Editor;
@@ -338,7 +336,7 @@ namespace UMod.BuildEngine.Build.Sequence {
             BuildPrefs.SetValue( "runcleanup", true );
 
             // The stage depends on whether CompileRuntimeScripts reached its end.
-            BuildProcessorStage stage = beforeCompile ?  BuildProcessorStage.BeforeCompile : BuildProcessorStage.AfterCompile; 
+            BuildProcessorStage stage = beforeCompile ?  BuildProcessorStage.BeforeScriptCompile : BuildProcessorStage.AfterScriptCompile; 
 
             UMod.Shared.ModEvent.Invoke( BuildProcessor.beforeRunProcessors, stage, Context );
 
@@ -574,13 +572,13 @@ namespace UMod.BuildEngine.Build.Sequence {
             ModContent result = 0;
 
             // Shared counts leave out both scenes and .cs files, so a mod of only scripts does not
-            // get the Shared flag.
+            // get the Assets flag.
             int sharedCount     = Context.BuildAssets.GetAssetsNotOfType( new string[] { ".unity", ".cs" } ).Length;
             int sceneCount      = Context.BuildAssets.GetAssetsOfType( new string[] { ".unity" } ).Length;
             int assemblyCount   = Context.BuildAssemblies.AssemblyCount;
 
             if ( sharedCount > 0 ) {
-                result |= ModContent.Shared;
+                result |= ModContent.Assets;
                 Context.Report.Message( "Identified '{0}' shared asset(s)", sharedCount );
             }
             else Context.Report.Message( "No shared assets were identified" );
