@@ -24,10 +24,9 @@ namespace UMod.Shared.Linker
             for (int i = 0; i < nodes.Count; i++)
             {
                 LinkAnchorNode localNode = nodes[i];
-                // GetComponentsInChildren skips inactive objects unless includeInactive is true,
-                // so nodes that are already inactive do not get their LinkBehaviours relinked
-                // here.
-                var scripts = localNode.gameObject.GetComponentsInChildren<LinkBehaviour>();
+                // Inactive objects are included, since the linker disabled the anchored roots at
+                // build time.
+                var scripts = localNode.gameObject.GetComponentsInChildren<LinkBehaviour>(true);
                 for (int j = 0; j < scripts.Length; j++)
                 {
                     // true marks this as a scene link, which strips the extra object identities

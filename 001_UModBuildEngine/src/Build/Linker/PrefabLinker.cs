@@ -45,8 +45,8 @@ namespace UMod.BuildEngine.Build.Linker
 
             ModObjectIdentity.AssociateObject(context.BuildResult.ModIdentity, obj);
 
-            // Inactive children are not included here, unlike the scene path.
-            MonoBehaviour[] scripts = obj.GetComponentsInChildren<MonoBehaviour>();
+            // Inactive children are included, as on the scene path.
+            MonoBehaviour[] scripts = obj.GetComponentsInChildren<MonoBehaviour>(true);
             if (scripts.Length == 0)
             {
                 // With no scripts nothing is linked and the loaded object is destroyed.
