@@ -752,7 +752,6 @@ namespace UMod.BuildEngine
                 }
                 //Run build sequence
                 sequence.Run();
-                LogEndInfo(BuildEndStatus.Success);
             }
             //Close any background resources
             context.Progress.CloseProgressWindow();
@@ -772,13 +771,12 @@ namespace UMod.BuildEngine
 
 			context.Timer.StopTiming();
 
+			LogEndInfo(error);
 			UnityEngine.Debug.LogError("BUILD FAILED!");
+			// Cleared before the callback, so a callback may start another build straight away.
+			isBuilding = false;
 			//Invoke callback
 			callback(new BuildCompleteArgs(error, message, context.Timer.TimeStamp), "");
-
-			// Cleared after the callback, so a callback that starts another build straight away
-			// hits the build-conflict exception.
-			isBuilding = false;
 		}
 
 		/// <summary>
@@ -793,11 +791,11 @@ namespace UMod.BuildEngine
 
 			context.Report.Space();
 			context.Report.Message("Inclusive build time: {0}", context.Timer.ToString(true));
+			LogEndInfo(BuildEndStatus.Success);
 			UnityEngine.Debug.Log("BUILD SUCCEEDED!");
+			isBuilding = false;
 			//Invoke call back
             callback(new BuildCompleteArgs(BuildEndStatus.Success, context.Timer.TimeStamp), context.BuildOutputInfo.ModOutputDirectory);
-
-			isBuilding = false;
 		}
 
         private ModIdentity GenerateUniqueIdentifier(string modName, string modVersion)
@@ -807,7 +805,7 @@ namespace UMod.BuildEngine
             // stop the build here.
             try
             {
-                ModEvent.Invoke(OnGenerateModIdentifier, ModIdentifier.identifierLength);
+                userbytes = ModEvent.Invoke(OnGenerateModIdentifier, ModIdentifier.identifierLength);
             }
             catch
             {
@@ -1041,9 +1039,8 @@ namespace UMod.BuildEngine
 		/// <param name="stream">The output stream.</param>
 		public void SetOutputLocation(Stream stream)
 		{
-			// The StreamWriter buffers, so text reaches the file only when it is flushed or
-			// disposed.
-			output = new StreamWriter(stream);
+			// Flushed after every write, so the whole log is in the file when BuildMod closes it.
+			output = new StreamWriter(stream) { AutoFlush = true };
 		}
 
 		/// <summary>

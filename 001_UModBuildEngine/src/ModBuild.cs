@@ -91,14 +91,13 @@ namespace UMod.BuildEngine
             var fpath = Path.Combine(directory, ModFiles.GetFileForMod(NameInfo.ModName));
             var dpath = Path.Combine(directory, ModFiles.GetDataFileForMod(NameInfo.ModName));
 
-            // File.OpenWrite does not truncate an existing file. Rewriting a shorter mod over a
-            // longer one leaves the old trailing bytes in place.
-            using (BinaryWriter writer = new BinaryWriter(File.OpenWrite(fpath)))
+            // File.Create truncates an existing file, so no bytes of an earlier build remain.
+            using (BinaryWriter writer = new BinaryWriter(File.Create(fpath)))
             {
                 modInfo.OnModSerialize(writer);
             }
 
-            using (BinaryWriter writer = new BinaryWriter(File.OpenWrite(dpath)))
+            using (BinaryWriter writer = new BinaryWriter(File.Create(dpath)))
             {
                 modResources.OnModSerialize(writer);
             }

@@ -44,8 +44,10 @@ namespace UMod.BuildEngine.Build
                 return false;
 
             // Loads the assembly into the editor's domain to read its name and types; an invalid
-            // image throws instead of returning false.
-            Assembly assembly = Assembly.Load(assemblyData);
+            // image (such as a native plugin) gives false.
+            Assembly assembly = null;
+            try { assembly = Assembly.Load(assemblyData); }
+            catch (BadImageFormatException) { return false; }
             if (assembly == null)
                 return false;
         	

@@ -199,21 +199,19 @@ namespace UMod.BuildEngine.Build
 
             foreach (BuildAsset asset in allAssets)
             {
-                // An asset is kept when its extension differs from at least one listed extension,
-                // so with two or more different extensions every asset is kept; with one it acts
-                // as a plain filter.
-                bool atLeastOneNotType = false;
+                // An asset is kept when its extension matches none of the listed extensions.
+                bool isNotOfType = true;
 
                 foreach (var extension in excludeExtensions)
                 {
-                    if (asset.Extension != extension)
+                    if (asset.Extension == extension)
                     {
-                        atLeastOneNotType = true;
+                        isNotOfType = false;
                         break;
                     }
                 }
 
-                if (atLeastOneNotType)
+                if (isNotOfType)
                     assets.Add(asset);
             }
 

@@ -119,10 +119,12 @@ namespace UMod.BuildEngine.ScriptCompiler.Project
                 var filename = Path.GetFileNameWithoutExtension(file);
                 foreach (var keyWord in keyWords)
                 {
-                    // A file that matches several keywords is yielded once per match, which
-                    // inflates the count that SelectProject reports.
+                    // A file that matches several keywords is yielded once, at its first match.
                     if (filename.Contains(keyWord))
+                    {
                         yield return file;
+                        break;
+                    }
                 }
             }
         }
