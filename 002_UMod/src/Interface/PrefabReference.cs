@@ -11,7 +11,7 @@ namespace UMod.Interface
 	/// <summary>
 	/// Finds an asset by name, using the serialized prefab when present.
 	/// </summary>
-	public class PrefabReference<T> : ModScript where T : UnityEngine.Object
+	public class PrefabReference<T> : ModScriptBehaviour where T : UnityEngine.Object
 	{
 		#region Fields
 
