@@ -1,6 +1,7 @@
 // Plain stand-in for Unity's editor API (Unity is the host and is not part of this project): only the members this project calls.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
@@ -35,7 +36,22 @@ namespace UnityEditor.SceneManagement
     /// </summary>
     public static class EditorSceneManager
     {
-        private static readonly Dictionary<string, SceneData> saved = new Dictionary<string, SceneData>(StringComparer.OrdinalIgnoreCase);
+        private static readonly Dictionary<string, Dictionary<string, SceneData>> projects = new Dictionary<string, Dictionary<string, SceneData>>();
+
+        /// <summary>
+        /// The scenes saved in the current project (the current directory is the project root).
+        /// </summary>
+        private static Dictionary<string, SceneData> saved
+        {
+            get
+            {
+                Dictionary<string, SceneData> map;
+                string root = Directory.GetCurrentDirectory();
+                if (!projects.TryGetValue(root, out map))
+                    projects[root] = map = new Dictionary<string, SceneData>(StringComparer.OrdinalIgnoreCase);
+                return map;
+            }
+        }
 
         public static Scene OpenScene(string scenePath)
         {

@@ -29,7 +29,22 @@ namespace UnityEngine
     internal static class AssetRegistry
     {
         private const string resourcesFolder = "Resources/";
-        private static readonly Dictionary<string, List<Object>> byPath = new Dictionary<string, List<Object>>(StringComparer.OrdinalIgnoreCase);
+        private static readonly Dictionary<string, Dictionary<string, List<Object>>> projects = new Dictionary<string, Dictionary<string, List<Object>>>();
+
+        /// <summary>
+        /// One map for each project: the current directory is the project root.
+        /// </summary>
+        private static Dictionary<string, List<Object>> byPath
+        {
+            get
+            {
+                Dictionary<string, List<Object>> map;
+                string root = Directory.GetCurrentDirectory();
+                if (!projects.TryGetValue(root, out map))
+                    projects[root] = map = new Dictionary<string, List<Object>>(StringComparer.OrdinalIgnoreCase);
+                return map;
+            }
+        }
 
         internal static void Add(string path, Object obj, bool replace)
         {

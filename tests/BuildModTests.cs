@@ -1,0 +1,35 @@
+using System.IO;
+using System.Linq;
+using UMod.BuildEngine;
+using UMod.Shared;
+using Xunit;
+
+namespace UMod.Tests
+{
+    public class BuildModTests
+    {
+        [Fact]
+        public void BuildsAModFolderIntoModFiles()
+        {
+            using (var project = new TestProject())
+            {
+                project.Write("Assets/MyMod/Readme.txt", "hello");
+                project.Write("Assets/MyMod/Textures/Icon.png", "placeholder");
+                project.Write("Assets/MyMod/Readme.txt.meta", "meta");
+                project.Write("Assets/MyMod/Old.js", "var x = 1;");
+
+                BuildResult result = project.Build();
+
+                Assert.Equal(BuildEndStatus.Success, result.Args.ErrorStatus);
+                Assert.Equal(Path.Combine(project.Output, "MyMod"), result.Path);
+                ModInfo info = project.ReadInfo();
+                Assert.Equal("MyMod", info.NameInfo.ModName);
+                Assert.Equal("1.2.3", info.NameInfo.ModVersion);
+                Assert.Equal("Tester", info.ModAuthor);
+                Assert.Equal("A test mod", info.ModDescription);
+                ModResources resources = project.ReadResources();
+                Assert.Equal(new[] { "Assets/MyMod/Readme.txt", "Assets/MyMod/Textures/Icon.png" }, resources.AssetPathsMeta.OrderBy(p => p));
+            }
+        }
+    }
+}
