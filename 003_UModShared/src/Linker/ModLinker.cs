@@ -34,7 +34,7 @@ namespace UMod.Shared.Linker
                 return;
 
             // Re-Link Behaviours In General (some of these may be LinkAnchors)
-            var linkers = go.GetComponentsInChildren<LinkBehaviour>();
+            var linkers = go.GetComponentsInChildren<LinkBehaviour>(true);
             // Exceptions are caught for each script in RelinkModScript, so one failure does not
             // stop the rest.
             foreach (var script in linkers)

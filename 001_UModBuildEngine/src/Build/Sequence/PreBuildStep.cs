@@ -15,7 +15,7 @@ namespace UMod.BuildEngine.Build.Sequence {
     internal sealed class PreBuildStep : BuildStep {
 
         // Indicates that we are gathering data before compiling the mod
-        // This is set to false after the scripts have been compiled
+        // This is set to false when the script compile step is reached, whether or not it compiles
         private bool beforeCompile = true;
 
         // Task cache
@@ -206,6 +206,9 @@ namespace UMod.BuildEngine.Build.Sequence {
 
         // Task: Compile project scripts
         public void CompileRuntimeScripts() {
+            // Be false from here on, so the processors that follow run after-compile even when
+            // there are no scripts to compile
+            beforeCompile = false;
             Context.Progress.SetCurrentTask( "Compiling scripts" );
 
             BuildClock clock = Context.Timer.CreateTimer();
@@ -321,9 +324,6 @@ namespace UMod.BuildEngine.Build.Sequence {
         }
 
         Context.Report.DumpTaskInfo( clock.ToString( true ) );
-
-        // Be false since we compiled scripts, and then save info
-        beforeCompile = false;
     }
 
         //
