@@ -31,5 +31,21 @@ namespace UMod.Tests
                 Assert.Equal(new[] { "Assets/MyMod/Readme.txt", "Assets/MyMod/Textures/Icon.png" }, resources.AssetPathsMeta.OrderBy(p => p));
             }
         }
+
+        [Fact]
+        public void RejectsInvalidInputWithoutWritingFiles()
+        {
+            using (var project = new TestProject())
+            {
+                project.Write("Assets/MyMod/Readme.txt", "hello");
+                project.Write("Outside/Readme.txt", "hello");
+
+                Assert.Equal(BuildEndStatus.Invalid, project.Build("Assets/Missing").Args.ErrorStatus);
+                Assert.Equal(BuildEndStatus.Invalid, project.Build("Assets").Args.ErrorStatus);
+                Assert.Equal(BuildEndStatus.Invalid, project.Build("Outside").Args.ErrorStatus);
+                Assert.Equal(BuildEndStatus.Invalid, project.Build(name: "").Args.ErrorStatus);
+                Assert.False(Directory.Exists(project.Output));
+            }
+        }
     }
 }
