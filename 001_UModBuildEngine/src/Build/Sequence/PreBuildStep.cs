@@ -335,7 +335,7 @@ namespace UMod.BuildEngine.Build.Sequence {
             // Flag is set before any processor runs, so cleanup happens even if a processor fails.
             BuildPrefs.SetValue( "runcleanup", true );
 
-            // The stage depends on whether CompileRuntimeScripts reached its end.
+            // The stage depends on whether CompileRuntimeScripts has run.
             BuildProcessorStage stage = beforeCompile ?  BuildProcessorStage.BeforeScriptCompile : BuildProcessorStage.AfterScriptCompile; 
 
             UMod.Shared.ModEvent.Invoke( BuildProcessor.beforeRunProcessors, stage, Context );
