@@ -43,8 +43,6 @@ namespace UMod.BuildEngine.Build
             if (!IsCreated)
                 return;
 
-            // Exists was cached before Create made the folder; without a refresh nothing is deleted.
-            location.Refresh();
             FileSystemUtil.SafeDeleteFolder(location, reccursive: true, deleteReadOnlyFiles: true);
             buildLog.Message("Cleaned up working directory: {0}", location.FullName);
 

@@ -18,6 +18,9 @@ namespace UMod.Shared.Editor {
         public static void SafeDeleteFolder(DirectoryInfo directory, bool reccursive = true, bool deleteReadOnlyFiles = true) {
             // Missing or null folders are ignored so callers can delete without checking first.
             if(directory == null) return;
+            // Exists is cached by the DirectoryInfo; a folder created after it was first read
+            // would otherwise look missing and never be deleted.
+            directory.Refresh();
             if(!directory.Exists) return;
 
             // Children are emptied before the folder itself, because Directory.Delete without
