@@ -266,7 +266,7 @@ namespace UMod.Shared
 				var dataPath = new DirectoryInfo(Application.dataPath);
 
 				// Compares the resolved full paths, ignoring case.
-				if (!targetPath.FullName.StartsWith(dataPath.FullName, StringComparison.OrdinalIgnoreCase))
+				if (!(targetPath.FullName + Path.DirectorySeparatorChar).StartsWith(dataPath.FullName + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
 				{
 					// If the assets path doesn't fall within this project's 
 					// path space, then error out.

@@ -71,7 +71,7 @@ namespace UMod.Shared
 
 		public override int GetHashCode()
 		{
-			return identifier.GetHashCode();
+			return BitConverter.ToInt64(identifier, 0).GetHashCode();
 		}
 
 		public override string ToString()

@@ -13,8 +13,8 @@ namespace UMod.Shared
 	internal sealed class ModRoutineTask : IEnumerator
 	{
 		/// <summary>
-		/// Always null, so values yielded by the routine, such as wait instructions, are ignored.
-		/// Each MoveNext simply advances the routine once.
+		/// Always null, so values yielded by the routine, such as wait instructions, are ignored,
+		/// except nested routines. Each MoveNext simply advances the innermost routine once.
 		/// </summary>
 		public object Current
 		{
@@ -56,6 +56,11 @@ namespace UMod.Shared
 				{
 					// We are done with this entire iteration, remove it
 					tasks.Pop();
+				}
+				else if (task.Current is IEnumerator nested)
+				{
+					// A yielded routine runs to its end before this one goes on
+					tasks.Push(nested);
 				}
 
 				return hasRemaining || tasks.Count > 0;

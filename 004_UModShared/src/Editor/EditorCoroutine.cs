@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEditor;
 using UnityEngine;
 
@@ -102,7 +103,7 @@ namespace UMod.Shared.Editor {
                 // finish.
                 var top = runningTasks.Peek();
                 bool hasNext = top.MoveNext();
-                if(!hasNext) EndTask();
+                if(!hasNext) EndTask(top);
             }
 
         }
@@ -110,10 +111,9 @@ namespace UMod.Shared.Editor {
         /// <summary>
         /// Called to end a task in the routine stack
         /// </summary>
-        private static void EndTask() {
-            // Pops the top task, which is the one just stepped since nothing else can run in
-            // between.
-            if(runningTasks.Count > 0) runningTasks.Pop();
+        private static void EndTask(EditorCoroutineTask task) {
+            // Removes the task that ended, not tasks its last step or callbacks started above it.
+            runningTasks = new Stack<EditorCoroutineTask>(runningTasks.Where(t => t != task).Reverse());
             if(runningTasks.Count == 0) Stop();
         }
     }
