@@ -44,13 +44,14 @@ namespace UMod.Tests
             using (var project = new TestProject())
             {
                 Directory.CreateDirectory("Elsewhere");
+                Directory.CreateDirectory("AssetsBackup/Tanks");
                 var settings = ScriptableObject.CreateInstance<ExportSettings>();
                 ExportProfileSettings profile = settings.CreateNewExportProfile();
                 profile.modName = "MyMod";
                 profile.modAssetPath = "Assets/MyMod";
                 Assert.True(settings.ValidateRequiredValues());
 
-                foreach (string path in new[] { "Assets/Missing", "Elsewhere", "" })
+                foreach (string path in new[] { "Assets/Missing", "Elsewhere", "AssetsBackup/Tanks", "" })
                 {
                     profile.modAssetPath = path;
                     Assert.False(settings.ValidateRequiredValues(), path);
@@ -168,6 +169,10 @@ namespace UMod.Tests
                 EditorCoroutine.CancelAll();
                 Pump(3);
                 Assert.Equal(new[] { "c0", "c1", "d0" }, steps.Skip(5));
+
+                EditorCoroutine.Run(Routine(steps, "e", 1), () => { steps.Add("e done"); EditorCoroutine.Run(Routine(steps, "f", 1), () => steps.Add("f done")); });
+                Pump(4);
+                Assert.Equal(new[] { "e0", "e done", "f0", "f done" }, steps.Skip(8));
             }
             finally
             {

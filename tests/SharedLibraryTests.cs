@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -46,6 +47,7 @@ namespace UMod.Tests
             Assert.Equal("AB12cd34", fromBytes.FriendlyIdentifier);
             Assert.True(fromBytes == fromString);
             Assert.True(fromBytes != new ModIdentifier("AB12cd35"));
+            Assert.Single(new HashSet<ModIdentifier> { fromBytes, fromString });
             Assert.True(new ModIdentifier(new byte[3]) == new ModIdentifier());
         }
 
@@ -141,6 +143,7 @@ namespace UMod.Tests
             int steps = 0;
             IEnumerator Count() { yield return 1; steps++; }
             IEnumerator Fail() { yield return null; throw new InvalidOperationException("broken"); }
+            IEnumerator Outer() { yield return Count(); steps *= 10; }
 
             ModRoutine.SafeStartSequential(Count());
             Assert.Equal(1, steps);
@@ -149,6 +152,8 @@ namespace UMod.Tests
             Assert.NotNull(ModRoutine.SafeStartCoroutine(Count()));
             ModRoutine.SafeStartCoroutine(Count());
             Assert.Equal(3, steps);
+            ModRoutine.SafeStartSequential(Outer());
+            Assert.Equal(40, steps);
             Assert.Equal("UModAsyncRoutine", Assert.Single(UnityEngine.Object.FindObjectsOfType<ModRoutine>()).gameObject.name);
         }
 
