@@ -21,6 +21,7 @@ namespace UMod.Interface
 		/// <summary>
 		/// OnValidate sets this from the prefab's name; until then lookups use "undefined".
 		/// </summary>
+		[SerializeField]
 		private string linkName = "undefined";
 		#endregion Fields
 

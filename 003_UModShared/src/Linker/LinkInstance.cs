@@ -114,7 +114,11 @@ namespace UMod.Shared.Linker
         private IEnumerable<FieldInfo> Reflect(Type type)
         {
             // GC Safe Reflections
-            FieldInfo[] finalFields = type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            // Base types are walked too, since GetFields leaves out their private fields.
+            List<FieldInfo> fields = new List<FieldInfo>();
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+                fields.AddRange(t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly));
+            FieldInfo[] finalFields = fields.ToArray();
             for (int i = 0; i < finalFields.Length; i++)
             {
                 FieldInfo field = finalFields[i];

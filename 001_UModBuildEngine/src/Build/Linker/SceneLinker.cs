@@ -57,11 +57,12 @@ namespace UMod.BuildEngine.Build.Linker
 
             foreach (var root in roots)
             {
+                // Checked before the identity is added, inactive objects included, so only roots
+                // holding LinkBehaviours are anchored.
+                bool hasLinks = root.GetComponentsInChildren<LinkBehaviour>(true).Length > 0;
                 ModObjectIdentity.AssociateObject(context.BuildResult.ModIdentity, root);
 
-                // Checked after linking, so this counts only scripts that were skipped by the
-                // linker.
-                if (root.GetComponentsInChildren<MonoBehaviour>().Length > 0)
+                if (hasLinks)
                 {
                     LinkAnchorNode anchorNode = new LinkAnchorNode()
                     {
