@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using UMod.BuildEngine;
 using UMod.Interface;
+using UMod.Shared.Linker;
+using UnityEditor;
 using UnityEngine;
 using Xunit;
 
@@ -132,6 +135,30 @@ namespace UMod.Tests
             Assert.Equal(new[] { "Load(Crate)", "Instantiate(Crate)", "Instantiate(Crate, (4.0, 5.0, 6.0), (0.0, 0.0, 0.0, 1.0))" }, assets.Calls);
             UnityEngine.Object.DestroyImmediate(reference.gameObject);
             UnityEngine.Object.DestroyImmediate(loaded);
+        }
+
+        [Fact]
+        public void BuiltPrefabReferenceAsksTheModAssetsByThePrefabsName()
+        {
+            using (var project = new TestProject())
+            {
+                var crate = new GameObject("Crate");
+                AssetDatabase.CreateAsset(crate, "Assets/MyMod/Crate.prefab");
+                var spawner = new GameObject("Spawner");
+                var reference = spawner.AddComponent<PrefabGoReference>();
+                typeof(PrefabReference<GameObject>).GetField("prefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(reference, crate);
+                typeof(PrefabReference<GameObject>).GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(reference, null);
+                AssetDatabase.CreateAsset(spawner, "Assets/MyMod/Spawner.prefab");
+                Assert.Equal(BuildEndStatus.Success, project.Build().Args.ErrorStatus);
+
+                var assets = new Fake(typeof(IModAssets));
+                LinkingTests.WhileLoading(() => ModLinker.RelinkModObject(spawner));
+                reference = spawner.GetComponent<PrefabGoReference>();
+                FillContext(reference, null, assets.GetTransparentProxy(), null, null, null, null);
+                Assert.Same(crate, reference.Prefab);
+                reference.Instantiate();
+                Assert.Equal(new[] { "Instantiate(Crate)" }, assets.Calls);
+            }
         }
     }
 }

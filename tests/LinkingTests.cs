@@ -28,8 +28,28 @@ namespace UMod.Tests
         public Material Skin { get { return skin; } set { skin = value; } }
     }
 
+    public class EnemyBase : MonoBehaviour
+    {
+        [SerializeField] private int armor;
+
+        public int Armor { get { return armor; } set { armor = value; } }
+    }
+
+    public class Knight : EnemyBase { }
+
     public class LinkingTests
     {
+        /// <summary>
+        /// The host's part at load: play mode, each linked script added back where it was.
+        /// </summary>
+        internal static void WhileLoading(System.Action load)
+        {
+            Application.isPlaying = true;
+            TypeReference.onLinkRequest = (identity, reference) => reference.Target.AddComponent(reference.ReferenceType);
+            try { load(); }
+            finally { TypeReference.onLinkRequest = null; }
+        }
+
         static Enemy AddEnemy(GameObject go, int health, Material skin)
         {
             var enemy = go.AddComponent<Enemy>();
@@ -159,6 +179,43 @@ namespace UMod.Tests
                     AssertHolds(prefab.transform.Cast<Transform>().Single().GetComponent<Enemy>(), 4, skin);
                 }
                 finally { TypeReference.onLinkRequest = null; }
+            }
+        }
+
+        [Fact]
+        public void LoadRelinksInactiveSceneRootsAndBuildAnchorsOnlyLinkedRoots()
+        {
+            using (var project = new TestProject())
+            {
+                var skin = new Material();
+                EditorSceneManager.NewScene(NewSceneSetup.DefaultGameObjects);
+                var vault = new GameObject("Vault");
+                AddEnemy(vault, 7, skin);
+                vault.SetActive(false);
+                EditorSceneManager.SaveScene(SceneManager.GetActiveScene(), "Assets/MyMod/Level.unity");
+                Assert.Equal(BuildEndStatus.Success, project.Build().Args.ErrorStatus);
+
+                GameObject[] roots = EditorSceneManager.OpenScene("Assets/MyMod/Level.unity").GetRootGameObjects();
+                Assert.True(roots.Single(r => r.name == "Main Camera").activeSelf);
+                WhileLoading(() => roots.Select(r => r.GetComponent<LinkAnchor>()).Single(anchor => anchor != null).Awake());
+                vault = roots.Single(r => r.name == "Vault");
+                AssertHolds(vault.GetComponent<Enemy>(), 7, skin);
+                Assert.False(vault.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void RelinkRestoresPrivateSerializedFieldsOfBaseClasses()
+        {
+            using (var project = new TestProject())
+            {
+                var prefab = new GameObject();
+                prefab.AddComponent<Knight>().Armor = 9;
+                AssetDatabase.CreateAsset(prefab, "Assets/MyMod/Knight.prefab");
+                Assert.Equal(BuildEndStatus.Success, project.Build().Args.ErrorStatus);
+
+                WhileLoading(() => ModLinker.RelinkModObject(prefab));
+                Assert.Equal(9, prefab.GetComponent<Knight>().Armor);
             }
         }
     }
