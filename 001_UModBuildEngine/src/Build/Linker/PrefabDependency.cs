@@ -114,7 +114,7 @@ namespace UMod.BuildEngine.Build.Linker
         {
             var fullPath = new System.Uri(path);
             var rootPath = new System.Uri(relativeTo);
-            return rootPath.MakeRelativeUri(fullPath).ToString();
+            return System.Uri.UnescapeDataString(rootPath.MakeRelativeUri(fullPath).ToString());
         }
     }
 }

@@ -60,7 +60,7 @@ namespace UMod.BuildEngine.Build.Sequence
                     // which is removed below.
                     Uri rel = uri1.MakeRelativeUri(uri2);
 
-                    string relString = rel.ToString();
+                    string relString = Uri.UnescapeDataString(rel.ToString());
                     // For example "ModFolder/Textures/a.png" becomes "Textures/a.png", matching
                     // where the backup keeps its copy.
                     int projectDirStart = relString.IndexOf("/");

@@ -203,7 +203,7 @@ namespace UMod.BuildEngine.Build.Sequence {
             Uri d1 = new Uri( Application.dataPath );
             Uri d2 = new Uri( Context.ModFolder );
             Uri d3 = d1.MakeRelativeUri( d2 );
-            string modFolderPath = d3.OriginalString.ToLower();
+            string modFolderPath = Uri.UnescapeDataString( d3.OriginalString ).ToLower();
 
             ModResources modResources = new ModResources(
                 (byte[])Context.BuildResult.ModIdentity.ModIdentifier,
