@@ -185,6 +185,28 @@ namespace UMod.Tests
         }
 
         [Fact]
+        public void AModFolderAndAssetsNamedWithSpacesAreRestored()
+        {
+            using (var project = new TestProject("My Mod"))
+            {
+                string modFolder = Path.Combine(project.Root, "Assets", "My Mod");
+                UnityEditor.AssetDatabase.CreateAsset(new GameObject().AddComponent<Enemy>().gameObject, "Assets/My Mod/Big Crate.prefab");
+                var level = EditorSceneManager.NewScene(NewSceneSetup.DefaultGameObjects);
+                new GameObject().AddComponent<Enemy>();
+                EditorSceneManager.SaveScene(level, "Assets/My Mod/Space Levels/Level Two.unity");
+                Func<Dictionary<string, string>> snapshot = () => Directory.GetFiles(modFolder, "*", SearchOption.AllDirectories)
+                    .ToDictionary(f => f, f => Convert.ToBase64String(File.ReadAllBytes(f)));
+                var before = snapshot();
+
+                Assert.Equal(BuildEndStatus.Success, project.Build("Assets/My Mod").Args.ErrorStatus);
+
+                Assert.Equal(before, snapshot());
+                Assert.Empty(Directory.GetDirectories(project.Root, "*%20*", SearchOption.AllDirectories));
+                Assert.Equal("assets/my mod", project.ReadResources().RelativePath);
+            }
+        }
+
+        [Fact]
         public void AnIdentifierHandlersBytesBecomeTheModIdentifier()
         {
             using (var project = new TestProject())
