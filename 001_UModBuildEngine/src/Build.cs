@@ -123,8 +123,8 @@ namespace UMod.BuildEngine
 			this.backupLocation = new BackupLocation(Report);
 			this.assetLocation = new AssetLocation(this.modFolder);
 
-			// output must be non-null; its ModVersion is read through ToString here.
-			buildReferences = new BuildReferences(output.ModName,output.ModVersion.ToString());
+			// output must be non-null; a null ModVersion is left for validation to reject.
+			buildReferences = new BuildReferences(output.ModName,output.ModVersion == null ? null : output.ModVersion.ToString());
 		}
 	}
 }
@@ -372,13 +372,15 @@ namespace UMod.BuildEngine
 		public bool CheckForCircularReference()
 		{
 			Stack<BuildReference> stack = new Stack<BuildReference>();
-			HashSet<string> checkedDependencies = new HashSet<string>();
+			Stack<HashSet<string>> paths = new Stack<HashSet<string>>();
 
 			stack.Push(this);
+			paths.Push(new HashSet<string>());
 
 			while (stack.Count > 0)
 			{
 				BuildReference dependency = stack.Pop();
+				HashSet<string> checkedDependencies = paths.Pop();
 
 				// Cycles are detected by mod name only; the version plays no part in this check.
 				if (checkedDependencies.Contains(dependency.nameInfo.ModName))
@@ -405,6 +407,7 @@ namespace UMod.BuildEngine
 						reference.AddReferenceName(refereneInfo.ModName, refereneInfo.ModVersion);
 
 					stack.Push(reference);
+					paths.Push(new HashSet<string>(checkedDependencies));
 				}
 			}
 
@@ -649,7 +652,7 @@ namespace UMod.BuildEngine
 			this.callback = callback;
 
             // A relative path is resolved against the process's current directory.
-            if (!Path.IsPathRooted(modFolder))
+            if (!string.IsNullOrEmpty(modFolder) && !Path.IsPathRooted(modFolder))
             {
                 // Convert relative path to absolute
                 DirectoryInfo directoryInfo = new DirectoryInfo(modFolder);

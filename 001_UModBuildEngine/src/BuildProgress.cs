@@ -62,6 +62,7 @@ namespace UMod.BuildEngine
             currentProgressTask++;
             if (currentProgressTask > maxProgressTasks)
                 currentProgressTask = maxProgressTasks;
+            currentProgress = 0;
         }
 
         public void SetCurrentProgress(float progress)

@@ -66,7 +66,7 @@ namespace UMod.BuildEngine.ScriptCompiler
             }
             catch (Exception e)
             {
-                Log.Warning(this, "Failed to run default CSharp compiler: {0}. Attempting to fallback to mono gmcs or mcs compiler", e);
+                Log.Warning(this, string.Format("Failed to run default CSharp compiler: {0}. Attempting to fallback to mono gmcs or mcs compiler", e));
                 compiler = new MicrosoftCSharpCompiler();
                 result = compiler.Compile(source, output, this);
             }

@@ -356,7 +356,7 @@ namespace UMod.BuildEngine.Build.Sequence {
             foreach ( BuildProcessor processor in BuildProcessor.LoadedProcessors ) {
                 // Before compiling, only processors with negative priority run (such as .cs and
                 // .js at -10); the rest run in the later pass.
-                if ( beforeCompile && processor.Attribute.Priority >= 0 ) 
+                if ( beforeCompile != processor.Attribute.Priority < 0 ) 
                     continue;
 
                 int assetCount = RunProcessor( processor );
