@@ -23,7 +23,7 @@ namespace UMod.Tests
         internal static readonly List<string> Calls = new List<string>();
 
         [UModBuildProcessor(".h6late", 7)] public sealed class Late7 : Recorder { }
-        [UModBuildProcessor(".h6early", -3)] public sealed class EarlyMinus3 : Recorder { }
+        [UModBuildProcessor(".h6early", -1)] public sealed class EarlyMinus1 : Recorder { }
         [UModBuildProcessor(".h6late", 2)] public sealed class Late2 : Recorder { }
         [UModBuildProcessor(".h6first", -8)] public sealed class FirstMinus8 : Recorder { }
 
@@ -32,9 +32,6 @@ namespace UMod.Tests
             public override void ProcessAsset(BuildContext context, BuildAsset asset)
             {
                 Calls.Add(Attribute.Priority + ":" + asset.Name);
-                // Pre-compile processors take their assets out of the build, as the script processors do.
-                if (Attribute.Priority < 0)
-                    context.BuildAssets.ExcludeAsset(asset);
             }
         }
 
@@ -88,6 +85,9 @@ namespace UMod.Tests
                 Assert.Equal(BuildEndStatus.Success, project.Build(name: "RefUser", config: WithReferences(basePath)).Args.ErrorStatus);
                 IModNameInfo reference = Assert.Single(project.ReadInfo("RefUser").ReferenceInfo);
                 Assert.Equal("RefBase 1.2.3", reference.ModName + " " + reference.ModVersion);
+                Assert.Equal(BuildEndStatus.Success, project.Build(name: "RefUser2", config: WithReferences(basePath)).Args.ErrorStatus);
+                string[] diamond = { Path.Combine(project.Output, "RefUser"), Path.Combine(project.Output, "RefUser2") };
+                Assert.Equal(BuildEndStatus.Success, project.Build(name: "RefDiamond", config: WithReferences(diamond)).Args.ErrorStatus);
 
                 BuildCompleteArgs failed = project.Build(name: "RefBroken", config: WithReferences(missing)).Args;
                 Assert.Equal(BuildEndStatus.Failed, failed.ErrorStatus);
@@ -128,7 +128,7 @@ namespace UMod.Tests
                     Assert.Equal(BuildEndStatus.Success, project.Build().Args.ErrorStatus);
 
                     Assert.Equal(new[] {
-                        "before BeforeScriptCompile", "-8:A", "-3:B", "after BeforeScriptCompile",
+                        "before BeforeScriptCompile", "-8:A", "-1:B", "after BeforeScriptCompile",
                         "before AfterScriptCompile", "2:C", "7:C", "after AfterScriptCompile" }, Calls);
                 }
             }

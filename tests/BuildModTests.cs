@@ -44,6 +44,15 @@ namespace UMod.Tests
                 Assert.Equal(BuildEndStatus.Invalid, project.Build("Assets").Args.ErrorStatus);
                 Assert.Equal(BuildEndStatus.Invalid, project.Build("Outside").Args.ErrorStatus);
                 Assert.Equal(BuildEndStatus.Invalid, project.Build(name: "").Args.ErrorStatus);
+                int seen = UnityEngine.Debug.entries.Count;
+                Assert.Equal(BuildEndStatus.Invalid, project.Build("").Args.ErrorStatus);
+                Assert.Equal(BuildEndStatus.Invalid, project.Build(null).Args.ErrorStatus);
+                BuildCompleteArgs noVersion = null;
+                new BuildEngineService().BuildMod("Assets/MyMod", new BuildOutputInfo(project.Output, "MyMod") { ModVersion = null }, (args, path) => noVersion = args);
+                Assert.Equal(BuildEndStatus.Invalid, noVersion.ErrorStatus);
+                string[] logged = UnityEngine.Debug.entries.Skip(seen).ToArray();
+                Assert.Equal(2, logged.Count(e => e.Contains("mod folder path is either null or empty")));
+                Assert.Contains(logged, e => e.Contains("mod version is incorrectly formatted"));
                 Assert.False(Directory.Exists(project.Output));
             }
         }
