@@ -162,23 +162,19 @@ namespace UMod.Tests
                 SaveLevelAndReopenStart(skin);
                 Assert.Equal(BuildEndStatus.Success, project.Build().Args.ErrorStatus);
 
-                Application.isPlaying = true;
-                TypeReference.onLinkRequest = (identity, reference) => reference.Target.AddComponent(reference.ReferenceType);
-                try
+                GameObject[] roots = EditorSceneManager.OpenScene("Assets/MyMod/Level.unity").GetRootGameObjects();
+                WhileLoading(() =>
                 {
-                    GameObject[] roots = EditorSceneManager.OpenScene("Assets/MyMod/Level.unity").GetRootGameObjects();
                     roots.Select(r => r.GetComponent<LinkAnchor>()).Single(anchor => anchor != null).Awake();
-                    GameObject boss = roots.Single(r => r.name == "Boss");
-                    GameObject hidden = boss.transform.Cast<Transform>().Single().gameObject;
-                    Assert.True(boss.activeSelf);
-                    AssertHolds(boss.GetComponent<Enemy>(), 5, skin);
-                    AssertHolds(hidden.GetComponent<Enemy>(), 6, skin);
-
                     ModLinker.RelinkModObject(prefab);
-                    AssertHolds(prefab.GetComponent<Enemy>(), 3, skin);
-                    AssertHolds(prefab.transform.Cast<Transform>().Single().GetComponent<Enemy>(), 4, skin);
-                }
-                finally { TypeReference.onLinkRequest = null; }
+                });
+                GameObject boss = roots.Single(r => r.name == "Boss");
+                GameObject hidden = boss.transform.Cast<Transform>().Single().gameObject;
+                Assert.True(boss.activeSelf);
+                AssertHolds(boss.GetComponent<Enemy>(), 5, skin);
+                AssertHolds(hidden.GetComponent<Enemy>(), 6, skin);
+                AssertHolds(prefab.GetComponent<Enemy>(), 3, skin);
+                AssertHolds(prefab.transform.Cast<Transform>().Single().GetComponent<Enemy>(), 4, skin);
             }
         }
 
