@@ -27,8 +27,8 @@ namespace UMod.BuildEngine
             {
                 float prog = currentProgressTask;
                 prog += currentProgress;
-                // SetMaxTasks must be called with a positive count first; while it is zero this
-                // divides by zero and yields NaN or infinity.
+                // The build sequence sets a positive count when it is created, before any step
+                // reports progress; while it is zero this divides by zero and yields NaN or infinity.
                 return prog / maxProgressTasks;
             }
         }

@@ -25,6 +25,7 @@ namespace UMod.BuildEngine.Build
         public BuildSequence(BuildContext context)
         {
             this.context = context;
+            context.Progress.SetMaxTasks(TotalBuildSteps);
         }
 
         /// <summary>
