@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using UMod.BuildEngine;
@@ -39,6 +40,9 @@ namespace UMod.Tests
             {
                 project.Write("Assets/MyMod/Readme.txt", "hello");
                 project.Write("Outside/Readme.txt", "hello");
+                TextWriter console = Console.Out;
+                var titles = new StringWriter();
+                Console.SetOut(titles);
 
                 Assert.Equal(BuildEndStatus.Invalid, project.Build("Assets/Missing").Args.ErrorStatus);
                 Assert.Equal(BuildEndStatus.Invalid, project.Build("Assets").Args.ErrorStatus);
@@ -50,6 +54,9 @@ namespace UMod.Tests
                 BuildCompleteArgs noVersion = null;
                 new BuildEngineService().BuildMod("Assets/MyMod", new BuildOutputInfo(project.Output, "MyMod") { ModVersion = null }, (args, path) => noVersion = args);
                 Assert.Equal(BuildEndStatus.Invalid, noVersion.ErrorStatus);
+                Console.SetOut(console);
+                Assert.Contains("%): Restoring modified assets", titles.ToString());
+                Assert.DoesNotContain("(-", titles.ToString());
                 string[] logged = UnityEngine.Debug.entries.Skip(seen).ToArray();
                 Assert.Equal(2, logged.Count(e => e.Contains("mod folder path is either null or empty")));
                 Assert.Contains(logged, e => e.Contains("mod version is incorrectly formatted"));
