@@ -127,6 +127,8 @@ namespace UMod.Tests
                     AssertHolds(links[1].Deserialize() as Enemy, 4, skin);
                 }
                 finally { TypeReference.onLinkRequest = null; }
+                Assert.True(new TypeReference(typeof(Enemy)).IsMonoBehaviour);
+                Assert.False(new TypeReference(typeof(Material)).IsMonoBehaviour);
             }
         }
 

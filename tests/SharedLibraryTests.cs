@@ -66,6 +66,7 @@ namespace UMod.Tests
 
                 Assert.Same(associated, ModObjectIdentity.FindWithIdentifier(new ModObjectIdentifier((byte[])associated.ObjectIdentity)));
                 Assert.Null(ModObjectIdentity.FindWithIdentifier(new ModObjectIdentifier(new byte[] { 0, 0, 0, 0, 0, 0, 0, 0x80 })));
+                Assert.Contains(Enumerable.Range(0, 8).Select(i => ModObjectIdentifier.GenerateUnique().Hash >> 32), high => high != 0);
             }
             finally
             {

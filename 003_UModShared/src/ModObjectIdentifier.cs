@@ -27,15 +27,15 @@ namespace UMod.Shared
 
 		public static ModObjectIdentifier GenerateUnique()
 		{
-			// Combine two randomly generated 32bit integers 
-			// with the Or(|) operator into a single value.
+			// Combine two randomly generated 32bit integers, one in the high and one in the
+			// low half, into a single value.
 			long hash = -1;
 
 			do
 			{
 				var part1 = UnityEngine.Random.Range(0, int.MaxValue);
 				var part2 = UnityEngine.Random.Range(0, int.MaxValue);
-				hash = part1 | part2;
+				hash = ((long)part1 << 32) | (long)part2;
 			}
 			while (usedHashes.Contains(hash));
 

@@ -50,6 +50,8 @@ namespace UMod.Shared
 
             // prepare the sender
             SmtpClient client = new SmtpClient(mailCredentials.GetString("SecureHost"), 587);
+            // STARTTLS on the submission port, so the credentials and the message are encrypted
+            client.EnableSsl = true;
             client.Credentials = new NetworkCredential(mailCredentials.GetString("SecureSender"), mailCredentials.GetString("SecurePassword"));
 
             // setup the callback
@@ -62,6 +64,10 @@ namespace UMod.Shared
                 {
                     error = e.Error.ToString();
                 }
+
+                // The send is over, so the message and the client are released
+                mail.Dispose();
+                client.Dispose();
 
                 // This is raised on the SmtpClient completion thread, which may not be Unity's
                 // main thread.

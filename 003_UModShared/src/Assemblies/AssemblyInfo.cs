@@ -86,8 +86,8 @@ namespace UMod.Shared.Assemblies
         public byte[] AssemblyDebugData { get { return assemblyDebugData; } internal set { assemblyDebugData = value; } }
 
 
-        // if we have the assembly debugging data or not - this checks if the assemblyDebugData is null
-        public bool HasDebugSymbols { get { return assemblyDebugData != null; } }
+        // if we have the assembly debugging data or not - this checks if the assemblyDebugData is null or empty
+        public bool HasDebugSymbols { get { return assemblyDebugData != null && assemblyDebugData.Length > 0; } }
         
 
 

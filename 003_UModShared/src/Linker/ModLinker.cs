@@ -146,8 +146,12 @@ namespace UMod.Shared.Linker
                     {
                         if (discoverables.Count > 0)
                         {
-                            // Early return of the first discoverable closest to the current type (if any)
-                            handler = ScriptableObject.CreateInstance(discoverables[0].linkerType) as LinkMember;
+                            // The discoverable closest to the current type: the most derived handled type
+                            ModLinkHandler closest = discoverables[0];
+                            foreach (var discoverable in discoverables)
+                                if (closest.attribute.HandledType.IsAssignableFrom(discoverable.attribute.HandledType))
+                                    closest = discoverable;
+                            handler = ScriptableObject.CreateInstance(closest.linkerType) as LinkMember;
                         }
                     }
                 }

@@ -85,8 +85,8 @@ namespace UMod.Shared.Linker
         public TypeReference(Type type)
         {
             scriptName = type.FullName;
-            // True for any UnityEngine.Object, including ScriptableObject, not only MonoBehaviour.
-            isMonobehaviour = typeof(UnityEngine.Object).IsAssignableFrom(type);
+            // True only for MonoBehaviour types, not for ScriptableObject or other Unity objects.
+            isMonobehaviour = typeof(MonoBehaviour).IsAssignableFrom(type);
             var assembly = ModEvent.Invoke(onLinkAssembly, type);
             if (assembly != null)
                 assemblyName = assembly.FullName;
