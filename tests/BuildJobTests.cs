@@ -254,6 +254,7 @@ namespace UMod.Tests
                 {
                     var engine = new AssemblyReferenceEngine();
                     Assert.Single(engine.AddAssemblyReferencesForMod("AsmMod", "1.2.3"));
+                    File.WriteAllText(cached, "stale assembly of an earlier build");
                     engine.GenerateAssemblyReferences();
                     Assert.Equal(File.ReadAllBytes(dll), File.ReadAllBytes(cached));
                     remove(engine);

@@ -46,9 +46,8 @@ namespace UMod.BuildEngine.Build
         /// </summary>
         public void Clear()
         {
-            // The excluded list is not cleared here, so excluded assets stay around until this
-            // object is replaced.
             allAssets.Clear();
+            excludedAssets.Clear();
             hasScripts = false;
         }
 

@@ -49,8 +49,7 @@ namespace UMod.BuildEngine.Build
             {
                 // Pre-build failed, show the error 
                 DisplayPreBuildError(thrownException);
-                // No cleanup step is run on this path; the backup folder and modified assets stay
-                // as they are.
+                // FailBuild runs the cleanup step, restoring modified assets and removing the backup.
                 context.Engine.FailBuild(BuildEndStatus.Failed, context.Progress.CurrentTask);
                 return;
             }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEditor;
 using UMod.Shared;
 using UMod.Shared.Editor;
@@ -24,6 +26,9 @@ namespace UMod.BuildEngine.References
         string assemblyPath = string.Empty;
         byte[] assemblyData = null;
 
+        // References whose file is generated, so a file shared by two references stays until both are destroyed
+        static readonly List<AssemblyReference> generated = new List<AssemblyReference>();
+
         internal AssemblyReference(string cacheLocation, string modName, string modVersion, string assemblyName, byte[] assemblyData)
         {
             this.parentMod = new ModNameInfo();
@@ -41,11 +46,14 @@ namespace UMod.BuildEngine.References
         /// </summary>
         public void GenerateAssembly()
         {
-            // An existing file is never overwritten, even if the bytes held here differ.
-            if (File.Exists(assemblyPath))
+            if (!generated.Contains(this))
+                generated.Add(this);
+
+            // An existing file is kept only when it already holds the bytes held here.
+            if (File.Exists(assemblyPath) && File.ReadAllBytes(assemblyPath).SequenceEqual(assemblyData))
                 return;
 
-            using (BinaryWriter writer = new BinaryWriter(File.OpenWrite(assemblyPath)))
+            using (BinaryWriter writer = new BinaryWriter(File.Create(assemblyPath)))
             {
                 writer.Write(assemblyData);
             }
@@ -59,6 +67,10 @@ namespace UMod.BuildEngine.References
         /// </summary>
         public void DestroyAssembly()
         {
+            generated.Remove(this);
+            if (generated.Any(reference => reference.assemblyPath == assemblyPath))
+                return;
+
             FileSystemUtil.SafeDeleteFile(new FileInfo(assemblyPath), deleteReadOnlyFile: true);
             AssetDatabase.Refresh();
         }
