@@ -8,6 +8,9 @@ namespace UMod.Shared.Editor {
 
         private static Dictionary<string, Texture2D> icons = new Dictionary<string, Texture2D>();
 
+        // One checkerboard texture for every missing icon
+        private static Texture2D defaultIcon;
+
         public static string IconDirectory { get => iconDirectory; set => iconDirectory = value; }
 
 		/// <summary>
@@ -16,11 +19,14 @@ namespace UMod.Shared.Editor {
 		/// <param name="name"></param>
 		/// <returns></returns>
 		public static Texture2D Load(string name) {
-            // Only loaded icons are cached; misses are tried again on every call and give a new
-            // default texture each time.
+            // Only loaded icons are cached; misses are tried again on every call and share one
+            // default texture.
             if(icons.ContainsKey(name)) return icons[name];
             Texture2D icon = LoadIcon(name);
-            if(icon == null) return DefaultIcon();
+            if(icon == null) {
+                if(defaultIcon == null) defaultIcon = DefaultIcon();
+                return defaultIcon;
+            }
             icons.Add(name, icon);
             return icon;
         }
