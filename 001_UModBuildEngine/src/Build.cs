@@ -346,6 +346,7 @@ namespace UMod.BuildEngine
         public bool CheckForLoadable()
         {
             Stack<BuildReference> stack = new Stack<BuildReference>();
+            HashSet<string> loaded = new HashSet<string>();
 
             stack.Push(this);
 
@@ -355,11 +356,23 @@ namespace UMod.BuildEngine
 
                 foreach(ModNameInfo nameInfo in dependency.referenceInfo)
                 {
-                    // Returns false at the first reference that cannot be loaded.
+                    // Returns false at the first reference, direct or indirect, that cannot be loaded.
                     ModInfo info = ReferenceLoader.ReferenceOnlyModInfoLoad(nameInfo.ModName, nameInfo.ModVersion);
 
                     if (info == null)
                         return false;
+
+                    // Each loaded mod is walked once, so a cycle ends here and is reported by
+                    // CheckForCircularReference.
+                    if (!loaded.Add(nameInfo.ModName + " " + nameInfo.ModVersion))
+                        continue;
+
+                    BuildReference reference = new BuildReference(info.NameInfo.ModName, info.NameInfo.ModVersion);
+
+                    foreach (IModNameInfo dependencyInfo in info.ReferenceInfo)
+                        reference.AddReferenceName(dependencyInfo.ModName, dependencyInfo.ModVersion);
+
+                    stack.Push(reference);
                 }
             }
 
