@@ -356,16 +356,16 @@ namespace UMod.BuildEngine
 
                 foreach(ModNameInfo nameInfo in dependency.referenceInfo)
                 {
+                    // Each mod is loaded and walked once, so a cycle ends here and is reported by
+                    // CheckForCircularReference.
+                    if (!loaded.Add(nameInfo.ModName + " " + nameInfo.ModVersion))
+                        continue;
+
                     // Returns false at the first reference, direct or indirect, that cannot be loaded.
                     ModInfo info = ReferenceLoader.ReferenceOnlyModInfoLoad(nameInfo.ModName, nameInfo.ModVersion);
 
                     if (info == null)
                         return false;
-
-                    // Each loaded mod is walked once, so a cycle ends here and is reported by
-                    // CheckForCircularReference.
-                    if (!loaded.Add(nameInfo.ModName + " " + nameInfo.ModVersion))
-                        continue;
 
                     BuildReference reference = new BuildReference(info.NameInfo.ModName, info.NameInfo.ModVersion);
 
