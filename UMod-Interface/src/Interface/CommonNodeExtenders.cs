@@ -26,7 +26,7 @@ namespace UMod.Interface
 		public override void OnLinkAsset(GameObject value)
 		{
 			// The copy takes this node's position and rotation; it is not parented.
-			var newObject = Instantiate(value, transform.position, transform.rotation) as GameObject;
+			Instantiate(value, transform.position, transform.rotation);
 
 
 			// Remove this node
