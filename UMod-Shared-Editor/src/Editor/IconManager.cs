@@ -61,8 +61,8 @@ namespace UMod.Shared.Editor {
                 for(int y = 0; y < 8; y++) {
                     // Odd rows shift the pattern by one, so neighbouring pixels alternate, e.g.
                     // (0,0) is magenta and (1,0) black.
-                    int v = (y % 2 == 0) ? x + 1 : x;
-                    if(v % 2 == 0) {
+                    int shiftedX = (y % 2 == 0) ? x + 1 : x;
+                    if(shiftedX % 2 == 0) {
                         checker.SetPixel(x, y, Color.magenta);
                     }else {
                         checker.SetPixel(x, y, Color.black);
