@@ -322,13 +322,13 @@ namespace UMod.Shared
 
                         // Size comes from the MemoryStream; BinaryWriter writes its data straight
                         // to the stream, so the length already includes everything written.
-                        ContentHeader _ = new ContentHeader
+                        ContentHeader contentHeader = new ContentHeader
                         {
                             contentType = ContentType.AssemblyTree,
                             size = assets.Length,
                             data = assets.ToArray(),
                         };
-                        _.OnModSerialize(chunk);
+                        contentHeader.OnModSerialize(chunk);
                     }
                 }
             }
@@ -336,24 +336,24 @@ namespace UMod.Shared
 
             if ((content & ContentType.Assets) != ContentType.None)
             {
-                ContentHeader _float = new ContentHeader
+                ContentHeader contentHeader = new ContentHeader
                 {
                     contentType = ContentType.Assets,
                     size = modAssetsBytes != null ? modAssetsBytes.Length : 0,
                     data = modAssetsBytes,
                 };
-                _float.OnModSerialize(chunk);
+                contentHeader.OnModSerialize(chunk);
             }
 
             if ((content & ContentType.Scenes) != ContentType.None)
             {
-                ContentHeader _float = new ContentHeader
+                ContentHeader contentHeader = new ContentHeader
                 {
                     contentType = ContentType.Scenes,
                     size = modScenesBytes != null ? modScenesBytes.Length : 0,
                     data = modScenesBytes,
                 };
-                _float.OnModSerialize(chunk);
+                contentHeader.OnModSerialize(chunk);
             }
 
 
@@ -369,13 +369,13 @@ namespace UMod.Shared
                         foreach (var path in assetPathsMeta)
                             writer.Write(path);
 
-                        ContentHeader _flo = new ContentHeader
+                        ContentHeader contentHeader = new ContentHeader
                         {
                             contentType = ContentType.AssetPathsMeta,
                             size = assets.Length,
                             data = assets.ToArray(),
                         };
-                        _flo.OnModSerialize(chunk);
+                        contentHeader.OnModSerialize(chunk);
                     }
                 }
             }
@@ -390,13 +390,13 @@ namespace UMod.Shared
                         foreach (var path in scenePathsMeta)
                             writer.Write(path);
 
-                        ContentHeader _flo = new ContentHeader
+                        ContentHeader contentHeader = new ContentHeader
                         {
                             contentType = ContentType.ScenePathsMeta,
                             size = assets.Length,
                             data = assets.ToArray(),
                         };
-                        _flo.OnModSerialize(chunk);
+                        contentHeader.OnModSerialize(chunk);
                     }
                 }
             }
@@ -448,11 +448,11 @@ namespace UMod.Shared
 
                 if ((contentMask & ContentType.AssemblyTree) != ContentType.None)
                 {
-                    ContentHeader _chunk = new ContentHeader();
-                    _chunk.OnModDeserialize(chunk);
+                    ContentHeader contentHeader = new ContentHeader();
+                    contentHeader.OnModDeserialize(chunk);
 
                     // deserialize from our buffer
-                    MemoryStream assets = new MemoryStream(_chunk.data);
+                    MemoryStream assets = new MemoryStream(contentHeader.data);
                     using (BinaryReader assetsReader = new BinaryReader(assets))
                     {
                         this.assemblies = new UMod.Shared.Assemblies.AssemblyInfo();
@@ -463,27 +463,27 @@ namespace UMod.Shared
 
                 if ((contentMask & ContentType.Assets) != ContentType.None)
                 {
-                    ContentHeader _chunk = new ContentHeader();
-                    _chunk.OnModDeserialize(chunk);
+                    ContentHeader contentHeader = new ContentHeader();
+                    contentHeader.OnModDeserialize(chunk);
 
-                    modAssetsBytes = _chunk.data;
+                    modAssetsBytes = contentHeader.data;
                 }
 
                 if ((contentMask & ContentType.Scenes) != ContentType.None)
                 {
-                    ContentHeader _chunk = new ContentHeader();
-                    _chunk.OnModDeserialize(chunk);
+                    ContentHeader contentHeader = new ContentHeader();
+                    contentHeader.OnModDeserialize(chunk);
 
-                    modScenesBytes = _chunk.data;
+                    modScenesBytes = contentHeader.data;
                 }
 
 
                 if ((contentMask & ContentType.AssetPathsMeta) != ContentType.None)
                 {
-                    ContentHeader _chunk = new ContentHeader();
-                    _chunk.OnModDeserialize(chunk);
+                    ContentHeader contentHeader = new ContentHeader();
+                    contentHeader.OnModDeserialize(chunk);
 
-                    using (MemoryStream assets = new MemoryStream(_chunk.data))
+                    using (MemoryStream assets = new MemoryStream(contentHeader.data))
                     {
                         using (BinaryReader reader = new BinaryReader(assets))
                         {
@@ -502,10 +502,10 @@ namespace UMod.Shared
 
                 if ((contentMask & ContentType.ScenePathsMeta) != ContentType.None)
                 {
-                    ContentHeader _chunk = new ContentHeader();
-                    _chunk.OnModDeserialize(chunk);
+                    ContentHeader contentHeader = new ContentHeader();
+                    contentHeader.OnModDeserialize(chunk);
 
-                    using (MemoryStream assets = new MemoryStream(_chunk.data))
+                    using (MemoryStream assets = new MemoryStream(contentHeader.data))
                     {
                         using (BinaryReader reader = new BinaryReader(assets))
                         {
