@@ -314,9 +314,9 @@ namespace UMod.Shared
             // paths.
             if ((content & ContentType.AssemblyTree) != ContentType.None)
             {
-                using (MemoryStream assets = new MemoryStream())
+                using (MemoryStream buffer = new MemoryStream())
                 {
-                    using (BinaryWriter writer = new BinaryWriter(assets))
+                    using (BinaryWriter writer = new BinaryWriter(buffer))
                     {
                         assemblies.OnModSerialize(writer);
 
@@ -325,8 +325,8 @@ namespace UMod.Shared
                         ContentHeader contentHeader = new ContentHeader
                         {
                             contentType = ContentType.AssemblyTree,
-                            size = assets.Length,
-                            data = assets.ToArray(),
+                            size = buffer.Length,
+                            data = buffer.ToArray(),
                         };
                         contentHeader.OnModSerialize(chunk);
                     }
@@ -359,9 +359,9 @@ namespace UMod.Shared
 
             if ((content & ContentType.AssetPathsMeta) != ContentType.None)
             {
-                using (MemoryStream assets = new MemoryStream())
+                using (MemoryStream buffer = new MemoryStream())
                 {
-                    using (BinaryWriter writer = new BinaryWriter(assets))
+                    using (BinaryWriter writer = new BinaryWriter(buffer))
                     {
                         // A path list is stored as an int count followed by length-prefixed
                         // strings, all inside one content block.
@@ -372,8 +372,8 @@ namespace UMod.Shared
                         ContentHeader contentHeader = new ContentHeader
                         {
                             contentType = ContentType.AssetPathsMeta,
-                            size = assets.Length,
-                            data = assets.ToArray(),
+                            size = buffer.Length,
+                            data = buffer.ToArray(),
                         };
                         contentHeader.OnModSerialize(chunk);
                     }
@@ -382,9 +382,9 @@ namespace UMod.Shared
 
             if ((content & ContentType.ScenePathsMeta) != ContentType.None)
             {
-                using (MemoryStream assets = new MemoryStream())
+                using (MemoryStream buffer = new MemoryStream())
                 {
-                    using (BinaryWriter writer = new BinaryWriter(assets))
+                    using (BinaryWriter writer = new BinaryWriter(buffer))
                     {
                         writer.Write(scenePathsMeta.Length);
                         foreach (var path in scenePathsMeta)
@@ -393,8 +393,8 @@ namespace UMod.Shared
                         ContentHeader contentHeader = new ContentHeader
                         {
                             contentType = ContentType.ScenePathsMeta,
-                            size = assets.Length,
-                            data = assets.ToArray(),
+                            size = buffer.Length,
+                            data = buffer.ToArray(),
                         };
                         contentHeader.OnModSerialize(chunk);
                     }
@@ -452,11 +452,11 @@ namespace UMod.Shared
                     contentHeader.OnModDeserialize(chunk);
 
                     // deserialize from our buffer
-                    MemoryStream assets = new MemoryStream(contentHeader.data);
-                    using (BinaryReader assetsReader = new BinaryReader(assets))
+                    MemoryStream buffer = new MemoryStream(contentHeader.data);
+                    using (BinaryReader reader = new BinaryReader(buffer))
                     {
                         this.assemblies = new UMod.Shared.Assemblies.AssemblyInfo();
-                        this.assemblies.OnModDeserialize(assetsReader);
+                        this.assemblies.OnModDeserialize(reader);
                     }
                 }
 
@@ -483,14 +483,14 @@ namespace UMod.Shared
                     ContentHeader contentHeader = new ContentHeader();
                     contentHeader.OnModDeserialize(chunk);
 
-                    using (MemoryStream assets = new MemoryStream(contentHeader.data))
+                    using (MemoryStream buffer = new MemoryStream(contentHeader.data))
                     {
-                        using (BinaryReader reader = new BinaryReader(assets))
+                        using (BinaryReader reader = new BinaryReader(buffer))
                         {
                             int length = reader.ReadInt32();
                             // Each string is at least one byte (its length prefix), so the count
                             // cannot exceed the bytes that remain.
-                            if (length < 0 || length > assets.Length - assets.Position)
+                            if (length < 0 || length > buffer.Length - buffer.Position)
                                 throw new FormatException("The path count exceeds the available data");
                             assetPathsMeta = new string[length];
 
@@ -505,12 +505,12 @@ namespace UMod.Shared
                     ContentHeader contentHeader = new ContentHeader();
                     contentHeader.OnModDeserialize(chunk);
 
-                    using (MemoryStream assets = new MemoryStream(contentHeader.data))
+                    using (MemoryStream buffer = new MemoryStream(contentHeader.data))
                     {
-                        using (BinaryReader reader = new BinaryReader(assets))
+                        using (BinaryReader reader = new BinaryReader(buffer))
                         {
                             int length = reader.ReadInt32();
-                            if (length < 0 || length > assets.Length - assets.Position)
+                            if (length < 0 || length > buffer.Length - buffer.Position)
                                 throw new FormatException("The path count exceeds the available data");
                             scenePathsMeta = new string[length];
 
