@@ -137,7 +137,7 @@ namespace UMod.Shared
         /// <summary>
         /// Replaced by the identifier from the header when the resources are deserialized.
         /// </summary>
-        private byte[] uniqueModId = new byte[8];
+        private byte[] uniqueModId = new byte[ModIdentifier.identifierLength];
         private string relativePath = "assets";
 
 
