@@ -167,13 +167,13 @@ namespace UMod.Shared
             OnModDeserialize(stream);
         }
 
-        public ModResources(byte[] modUniqueIdentifier, string relativePath, byte[] rawModBundle, byte[] rawModResourceBundle = null)
+        public ModResources(byte[] modUniqueIdentifier, string relativePath, byte[] rawModBundle, byte[] rawModSceneBundle = null)
         {
             this.uniqueModId = modUniqueIdentifier;
             // Paths are stored in lower case, and relativePath must not be null.
             this.relativePath = relativePath.ToLower();
             this.modAssetsBytes = rawModBundle;
-            this.modScenesBytes = rawModResourceBundle;
+            this.modScenesBytes = rawModSceneBundle;
         }
 
         public bool HasScenes { get { return modScenesBytes != null; } }
