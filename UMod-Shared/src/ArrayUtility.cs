@@ -35,26 +35,26 @@ namespace UMod.Shared
 		/// </summary>
 		public static void Remove<T>(ref T[] array, T item)
 		{
-			List<T> L = new List<T>(array);
+			List<T> list = new List<T>(array);
 
-			if (L.Contains(item))
-				L.Remove(item);
+			if (list.Contains(item))
+				list.Remove(item);
 
-			array = L.ToArray();
+			array = list.ToArray();
 		}
 
 		public static void RemoveAt<T>(ref T[] array, int index)
 		{
-			List<T> L = new List<T>(array);
-			L.RemoveAt(index);
-			array = L.ToArray();
+			List<T> list = new List<T>(array);
+			list.RemoveAt(index);
+			array = list.ToArray();
 		}
 
 		public static bool Contains<T>(ref T[] array, T item)
 		{
-			List<T> L = new List<T>(array);
+			List<T> list = new List<T>(array);
 
-			return L.Contains(item);
+			return list.Contains(item);
 		}
 
 		public static void Clear<T>(ref T[] array)
