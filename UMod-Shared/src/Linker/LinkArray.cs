@@ -97,16 +97,16 @@ namespace UMod.Shared.Linker
             }
 
             // Convert to generic list if valid
-            object obj2 = theArray;
+            object result = theArray;
             if (IsGenericList(type))
             {
                 // ArrayToGenericList gives null if the list cannot be built, so the caller then
                 // receives null and not the array.
-                obj2 = ArrayToGenericList(theArray, elementType);
+                result = ArrayToGenericList(theArray, elementType);
             }
 
             // Output
-            return obj2;
+            return result;
         }
 
         // Override Convert Script To String For Debugging

@@ -202,8 +202,8 @@ namespace UMod.Shared.Linker
                 localMem.Behaviour = newOwner;
 
                 // Recurse into other link handlers
-                foreach (var lm in localMem.Members)
-                    stack.Push(lm);
+                foreach (var child in localMem.Members)
+                    stack.Push(child);
             }
         }
 

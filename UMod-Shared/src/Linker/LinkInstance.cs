@@ -25,10 +25,10 @@ namespace UMod.Shared.Linker
         {
             get
             {
-                foreach (var a in instanceMembers)
+                foreach (var instanceMember in instanceMembers)
                 {
                     // memberLink may be null, and DeepUpdateLinkBehaviourOwner skips such entries.
-                    yield return a.memberLink;
+                    yield return instanceMember.memberLink;
                 }
             }
         }

@@ -80,9 +80,9 @@ namespace UMod.Shared.Linker
                     continue;
 
                 object[] attributes = type.GetCustomAttributes(typeof(LinkTypeHandlerAttribute), false);
-                foreach(var a in attributes)
+                foreach(var attribute in attributes)
                 {                    
-                    LinkTypeHandlerAttribute handler = a as LinkTypeHandlerAttribute;
+                    LinkTypeHandlerAttribute handler = attribute as LinkTypeHandlerAttribute;
                     if (handler == null)
                         continue;
 
