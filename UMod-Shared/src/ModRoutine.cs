@@ -13,8 +13,7 @@ namespace UMod.Shared
 
 		public static Coroutine SafeStartCoroutine(IEnumerator routine)
 		{
-			ModRoutine mr = CreateParentIfRequired();
-			return mr.StartCoroutine(routine);
+			return CreateParentIfRequired().StartCoroutine(routine);
 		}
 
 		/// <summary>

@@ -179,8 +179,7 @@ namespace UMod.Shared.Linker
             if (realType == null)
                 return null;
 
-            object result = instance.Deserialize(realType);
-            return result;
+            return instance.Deserialize(realType);
         }
 
         /// <summary>
@@ -235,8 +234,7 @@ namespace UMod.Shared.Linker
         {
             // The substitute and sceneLink are only used to find the GameObject, and nothing else
             // about them is recorded here.
-            var scriptLink = substitute.gameObject.AddComponent<LinkBehaviour>();
-            return scriptLink;
+            return substitute.gameObject.AddComponent<LinkBehaviour>();
         }
     }
 }

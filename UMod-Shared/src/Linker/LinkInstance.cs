@@ -75,9 +75,8 @@ namespace UMod.Shared.Linker
 
             // Set all Objects
             var members = Reflect(localInstance.GetType());
-            foreach (var _member in members)
+            foreach (FieldInfo member in members)
             {
-                FieldInfo member = _member;
                 foreach(var instanceMember in instanceMembers)
                 {
                     if (instanceMember.memberName != member.Name)
