@@ -94,7 +94,7 @@ namespace UMod.Shared
                 modIdentifier = uniqueModId,
                 fileVersion = (int)ModFiles.Version.kDebugging,
                 reserved0 = (int)flags,
-                reserved1 = (int)0,
+                reserved1 = 0,
             };
             // Info files are written as kDebugging, and the reader accepts that version together
             // with kInitialRelease.
