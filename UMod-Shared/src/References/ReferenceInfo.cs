@@ -22,7 +22,7 @@ namespace UMod.Shared.References
         /// <summary>
         /// Version of the Mod that is referenced
         /// </summary>
-        public string ReferenceModersion
+        public string ReferenceModVersion
         {
             get { return referenceModVersion; }
         }
