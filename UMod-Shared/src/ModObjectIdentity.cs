@@ -52,25 +52,25 @@ namespace UMod.Shared
 			if (go == null)
 				return null;
 
-			var moi = go.GetComponent<ModObjectIdentity>();
+			var objectIdentity = go.GetComponent<ModObjectIdentity>();
 
 			// An existing association is returned unchanged and the identity argument is ignored.
 			// Otherwise a null identity throws below.
-			if (moi != null)
+			if (objectIdentity != null)
 			{
 				// We already have marks of being associated with a Mod
-				return moi;
+				return objectIdentity;
 			}
 
-			moi = go.AddComponent<ModObjectIdentity>();
+			objectIdentity = go.AddComponent<ModObjectIdentity>();
 			// Values are copied into this component's own ModIdentity, but the ModIdentifier
 			// reference is shared.
-			moi.ModIdentity.ModName = identity.ModName;
-			moi.ModIdentity.ModVersion = identity.ModVersion;
-			moi.ModIdentity.ModIdentifier = identity.ModIdentifier;
-			moi.objectIdentifier = ModObjectIdentifier.GenerateUnique();
+			objectIdentity.ModIdentity.ModName = identity.ModName;
+			objectIdentity.ModIdentity.ModVersion = identity.ModVersion;
+			objectIdentity.ModIdentity.ModIdentifier = identity.ModIdentifier;
+			objectIdentity.objectIdentifier = ModObjectIdentifier.GenerateUnique();
 
-			return moi;
+			return objectIdentity;
 		}
 
 		public static ModObjectIdentity FindWithIdentifier(ModObjectIdentifier identifier)

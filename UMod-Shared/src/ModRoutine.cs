@@ -61,9 +61,9 @@ namespace UMod.Shared
 		{
 			// The count is read once and removals are deferred, so the list is not modified during
 			// the loop.
-			for (int i = runningTasks.Count, j = 0; j < i; j++)
+			for (int count = runningTasks.Count, i = 0; i < count; i++)
 			{
-				var task = runningTasks[j];
+				var task = runningTasks[i];
 
 				if (!UpdateTask(task))
 				{
