@@ -108,7 +108,7 @@ namespace UMod.BuildEngine.Build.Sequence {
 
                 // Build resources bundle first:
 
-                BuildClock clock1 = Context.Timer.CreateTimer();
+                BuildClock sharedClock = Context.Timer.CreateTimer();
                 Context.Report.Header( "Packaging shared assets", true );
                 AssetBundleBuild sharedBuild = new AssetBundleBuild();
                 var        sharedBuildNames = new System.Collections.Generic.List< string >();
@@ -124,12 +124,12 @@ namespace UMod.BuildEngine.Build.Sequence {
                 sharedBuild.assetNames      = sharedBuildNames.ToArray();
                 builds[0]                   = sharedBuild;
 
-                Context.Report.DumpTaskInfo( clock1.ToString( true ) );
+                Context.Report.DumpTaskInfo( sharedClock.ToString( true ) );
 
                 // Build scenes bundle next:
                 if ( buildScenesBundle ) {
 
-                    BuildClock clock2 = Context.Timer.CreateTimer();
+                    BuildClock scenesClock = Context.Timer.CreateTimer();
                     Context.Report.Header( "Packaging scene assets", true );
                     AssetBundleBuild scenesBuild = new AssetBundleBuild();
                     var        scenesBuildNames = new System.Collections.Generic.List< string >();
@@ -145,7 +145,7 @@ namespace UMod.BuildEngine.Build.Sequence {
                     scenesBuild.assetNames      = scenesBuildNames.ToArray();
                     builds[1]                   = scenesBuild;
 
-                    Context.Report.DumpTaskInfo( clock2.ToString( true ) );
+                    Context.Report.DumpTaskInfo( scenesClock.ToString( true ) );
                 }
 
                 // Debug builds skip compression; FileSize builds also force a full rebuild so no
@@ -200,10 +200,10 @@ namespace UMod.BuildEngine.Build.Sequence {
             }
 
             // Build resources object from all of the supplied data
-            Uri d1 = new Uri( Application.dataPath );
-            Uri d2 = new Uri( Context.ModFolder );
-            Uri d3 = d1.MakeRelativeUri( d2 );
-            string modFolderPath = Uri.UnescapeDataString( d3.OriginalString ).ToLower();
+            Uri assetsUri = new Uri( Application.dataPath );
+            Uri modFolderUri = new Uri( Context.ModFolder );
+            Uri relativeUri = assetsUri.MakeRelativeUri( modFolderUri );
+            string modFolderPath = Uri.UnescapeDataString( relativeUri.OriginalString ).ToLower();
 
             ModResources modResources = new ModResources(
                 (byte[])Context.BuildResult.ModIdentity.ModIdentifier,
