@@ -54,11 +54,11 @@ namespace UMod.BuildEngine.Build.Sequence
                 {
                     Context.Report.Message("Restoring modified asset: {0}", asset.RelativePath);
 
-                    Uri uri1 = new Uri(Context.ModFolder);
-                    Uri uri2 = new Uri(asset.FullPath);
+                    Uri modFolderUri = new Uri(Context.ModFolder);
+                    Uri assetUri = new Uri(asset.FullPath);
                     // The path relative to the mod folder starts with the mod folder's own name,
                     // which is removed below.
-                    Uri rel = uri1.MakeRelativeUri(uri2);
+                    Uri rel = modFolderUri.MakeRelativeUri(assetUri);
 
                     string relString = Uri.UnescapeDataString(rel.ToString());
                     // For example "ModFolder/Textures/a.png" becomes "Textures/a.png", matching
