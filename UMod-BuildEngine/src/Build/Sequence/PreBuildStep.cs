@@ -495,22 +495,22 @@ namespace UMod.BuildEngine.Build.Sequence {
             }
             else {
                 // Filter and display the warning to the unity console
-                var unity            = new System.Collections.Generic.List< string >();
+                var uniqueTypes      = new System.Collections.Generic.List< string >();
 
                 // Removes repeats while keeping first-seen order, for example [".txt", ".txt",
                 // ".md"] gives ".txt, .md".
                 foreach ( string type in excludedTypes ) {
-                    if ( !unity.Contains( type ) ) {
-                        unity.Add( type );
+                    if ( !uniqueTypes.Contains( type ) ) {
+                        uniqueTypes.Add( type );
                     }
                 }
 
                 var builder = new System.Text.StringBuilder();
 
-                for ( int i = 0; i < unity.Count; i++ ) {
-                    builder.Append( unity[ i ] );
+                for ( int i = 0; i < uniqueTypes.Count; i++ ) {
+                    builder.Append( uniqueTypes[ i ] );
 
-                    if ( i < unity.Count - 1 )
+                    if ( i < uniqueTypes.Count - 1 )
                         builder.Append( ", " );
                 }
 
@@ -533,8 +533,8 @@ namespace UMod.BuildEngine.Build.Sequence {
 
             AssemblyInfo info = new AssemblyInfo();
 
-            int i = Context.BuildAssemblies.AssemblyCount;
-            int c = 0;
+            int total = Context.BuildAssemblies.AssemblyCount;
+            int index = 0;
 
             Context.Report.IndentLevel++;
 
@@ -552,8 +552,8 @@ namespace UMod.BuildEngine.Build.Sequence {
                 // becomes a requirement in the mod's assembly info.
                 info.AddRequirement( entry );
 
-                Context.Progress.SetCurrentProgress( i, c );
-                c++;
+                Context.Progress.SetCurrentProgress( total, index );
+                index++;
             }
 
             Context.Report.IndentLevel--;
