@@ -23,9 +23,8 @@ namespace UMod.BuildEngine.ScriptCompiler.Project
         {
             var files = FindRuntimeProjectFiles(directory);
 
-            // Despite the list's name, it holds the files that do not contain "firstpass"
-            // (case-insensitive).
-            var firstpasses = new List<string>();
+            // Holds the files whose names do not contain "firstpass" (case-insensitive).
+            var candidates = new List<string>();
             foreach (var file in files)
             {
                 var filename = Path.GetFileName(file);
@@ -33,17 +32,17 @@ namespace UMod.BuildEngine.ScriptCompiler.Project
                 {
                     continue;
                 }
-                firstpasses.Add(file);
+                candidates.Add(file);
             }
 
-            if (firstpasses.Count == 0)
+            if (candidates.Count == 0)
                 return null;
 
             // Falls back to the first candidate. A file whose name contains the product name wins;
             // that test is case-sensitive, unlike the firstpass filter.
-            var selected = firstpasses[0];
+            var selected = candidates[0];
 
-            foreach (var file in firstpasses)
+            foreach (var file in candidates)
             {
                 var filename = Path.GetFileName(file);
                 if (filename.IndexOf(PlayerSettings.productName) >= 0)
@@ -75,18 +74,17 @@ namespace UMod.BuildEngine.ScriptCompiler.Project
 
             foreach (var file in info.GetFiles(string.Format("*{0}", CompilerFiles.projectFile), SearchOption.TopDirectoryOnly))
             {
-                // The flag is true when the file should be skipped.
-                bool isValid = false;
+                bool skip = false;
                 foreach (var e in exclude)
                 {
                     if (file.Name.IndexOf(e, StringComparison.OrdinalIgnoreCase) >= 0)
                     {
-                        isValid = true;
+                        skip = true;
                         break;
                     }
                 }
 
-                if (isValid)
+                if (skip)
                 {
                     continue;
                 }
