@@ -27,16 +27,16 @@ namespace UMod.BuildEngine.Build.Linker
             // Reset per call so the count reflects only the last prefab linked.
             modifiedScripts = 0;
 
-            string fullPath = asset.RelativePath;
-            Object altObj = AssetDatabase.LoadAssetAtPath(fullPath, typeof(GameObject));
-            if (altObj == null)
+            string relativePath = asset.RelativePath;
+            Object loadedObject = AssetDatabase.LoadAssetAtPath(relativePath, typeof(GameObject));
+            if (loadedObject == null)
             {
                 // A missing asset only logs a warning, the build carries on without this prefab.
                 Log.Warning(this, "Failed to load prefab '", asset.RelativePath, "' for linking, Any referenced scripts may not be exported");
                 return;
             }
 
-            GameObject obj = altObj as GameObject;
+            GameObject obj = loadedObject as GameObject;
             if (obj == null)
             {
                 Log.Warning(this, "Failed to load prefab '", asset.Name, "' during link stage, Scripts attached to the prefab may fail to load");
