@@ -29,8 +29,7 @@ namespace UMod.BuildEngine.Build
         /// </summary>
         public FileInfo CreateAssetFile(string filename)
         {
-            string dirPath = directory.FullName;
-            string fullPath = Path.Combine(dirPath, filename);
+            string fullPath = Path.Combine(directory.FullName, filename);
 
             // Only a path is returned; the caller writes the file, and it is tracked for Clean
             // even if never written.

@@ -63,8 +63,7 @@ namespace UMod.BuildEngine.Build
                 currentDir = currentDir + UnityEngine.Random.Range(0, 9);
             }
 
-            string fullPath = Path.Combine(tempLocation, currentDir);
-            return new DirectoryInfo(fullPath);
+            return new DirectoryInfo(Path.Combine(tempLocation, currentDir));
         }
     }
 }

@@ -128,16 +128,14 @@ namespace UMod.BuildEngine.References
             string dirName = Path.GetFileName(modFolderPath);
             string fileName = ModFiles.GetFileForMod(dirName);
 
-            string modPath = Path.Combine(modFolderPath, fileName);
-            return modPath;
+            return Path.Combine(modFolderPath, fileName);
         }
         public static string GetModResourcePath(string modFolderPath)
         {
             string dirName = Path.GetFileName(modFolderPath);
             string fileName = ModFiles.GetDataFileForMod(dirName);
 
-            string modPath = Path.Combine(modFolderPath, fileName);
-            return modPath;
+            return Path.Combine(modFolderPath, fileName);
         }
     }
 }

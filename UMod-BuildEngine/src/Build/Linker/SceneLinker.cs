@@ -37,8 +37,7 @@ namespace UMod.BuildEngine.Build.Linker
             foreach (var root in roots)
             {
                 // Passing true includes inactive objects, so disabled scripts are linked too.
-                var linkedBehaviours = root.GetComponentsInChildren<MonoBehaviour>(true);
-                scripts.AddRange(linkedBehaviours);
+                scripts.AddRange(root.GetComponentsInChildren<MonoBehaviour>(true));
             }
 
             if (scripts.Count == 0)
@@ -83,8 +82,7 @@ namespace UMod.BuildEngine.Build.Linker
 
         public GameObject[] FindRootGameObjects()
         {
-            GameObject[] roots = scene.GetRootGameObjects();
-            return roots;
+            return scene.GetRootGameObjects();
         }
 
         private void DetatchPrefabReferences(GameObject[] rootObjects)

@@ -156,14 +156,12 @@ namespace UMod.BuildEngine.Build.Sequence {
 
             // Referenced mods must all load and must not form a cycle; either failure stops the
             // build.
-            bool checkLoadable = Context.BuildReferences.CheckForLoadable();
-            if ( !checkLoadable ) {
+            if ( !Context.BuildReferences.CheckForLoadable() ) {
                 Fail( "One or more referenced mods could not be loaded" );
                 return;
             }
 
-            bool checkCirculars = Context.BuildReferences.CheckForCircularReference();
-            if ( checkCirculars ) {
+            if ( Context.BuildReferences.CheckForCircularReference() ) {
                 Fail( "One or more referenced mods causes a circular dependency. This is not allowed" );
                 return;
             }
@@ -313,9 +311,7 @@ namespace UMod.BuildEngine.Build.Sequence {
                 Context.Report.Warning( warning );
 
             // A failed registration only warns; the build continues without that assembly.
-            bool identifyAssembly = Context.BuildAssemblies.RegisterAssemblyForBuild( service.Result.RawAssembly );
-
-            if ( !identifyAssembly ) {
+            if ( !Context.BuildAssemblies.RegisterAssemblyForBuild( service.Result.RawAssembly ) ) {
                 Context.Report.Warning( "Failed to register the compiler assembly for export" );
             }
 
