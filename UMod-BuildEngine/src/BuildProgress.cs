@@ -35,7 +35,7 @@ namespace UMod.BuildEngine
 
         public int CurrentPercentage
         {
-            get { return (int)(CurrentProgress * 100); ; }
+            get { return (int)(CurrentProgress * 100); }
         }
 
         public bool IsCancelled

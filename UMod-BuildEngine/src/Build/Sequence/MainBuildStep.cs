@@ -262,8 +262,6 @@ namespace UMod.BuildEngine.Build.Sequence {
 
 
             Context.Report.DumpTaskInfo( clock.ToString( true ) );
-
-            return;
         }
     }
 }
