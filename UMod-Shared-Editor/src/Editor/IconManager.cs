@@ -59,8 +59,8 @@ namespace UMod.Shared.Editor {
             Texture2D checker = new Texture2D(8, 8);
             for(int x = 0; x < 8; x++) {
                 for(int y = 0; y < 8; y++) {
-                    // Odd rows shift the pattern by one, so neighbouring pixels alternate, e.g.
-                    // (0,0) is magenta and (1,0) black.
+                    // Even rows shift the pattern by one, so neighbouring pixels alternate, e.g.
+                    // (0,0) is black and (1,0) magenta.
                     int shiftedX = (y % 2 == 0) ? x + 1 : x;
                     if(shiftedX % 2 == 0) {
                         checker.SetPixel(x, y, Color.magenta);
