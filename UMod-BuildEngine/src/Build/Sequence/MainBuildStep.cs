@@ -75,16 +75,16 @@ namespace UMod.BuildEngine.Build.Sequence {
         public void GenerateModResources() {
             AssetDatabase.SaveAssets();
 
-            bool shouldCreateResources = false;
+            bool scriptsOnly = false;
 
             // With no assets, the build only goes ahead when compiled assemblies exist; otherwise
             // it fails here.
             if ( Context.BuildAssets.AssetCount == 0 ) {
                 if ( Context.BuildAssemblies.AssemblyCount > 0 ) {
-                    shouldCreateResources = true;
+                    scriptsOnly = true;
                 }
 
-                if ( !shouldCreateResources )
+                if ( !scriptsOnly )
                     Fail( "No exportable assets exist in the specified mod export folder" );
             }
 
@@ -92,9 +92,8 @@ namespace UMod.BuildEngine.Build.Sequence {
             byte[] resourcesData    = null;
             byte[] sceneData        = null;
 
-            // The flag reads inverted: true means "scripts only, skip bundling", so bundles are
-            // built only when it is false.
-            if ( !shouldCreateResources ) {
+            // Bundles are built unless the mod holds only compiled scripts.
+            if ( !scriptsOnly ) {
                 Context.Progress.SetCurrentTask("Generating mod resources");
                 AssetDatabase.Refresh();
 
